@@ -1,0 +1,10 @@
+using Scada.CustomDataExt.Models;
+
+namespace Scada.CustomDataExt.Interfaces
+{
+    public interface IViewMetaValid
+    {
+        (bool isValid, string message) Valid(ViewMeta meta);
+
+    }
+}

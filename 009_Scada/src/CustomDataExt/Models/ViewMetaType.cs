@@ -1,0 +1,9 @@
+namespace Scada.CustomDataExt.Models
+{
+    public enum ViewMetaType
+    {
+        ViewRoot,
+        ViewFolder,
+        View
+    }
+}

@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+
+namespace Scada.Data.Dto.DataQuery;
+
+[DataContract]
+public class QuerySeriesResponse
+{
+    [DataMember(Order = 1)]
+    public List<DateTime> Timestamp { get; set; }
+
+    [DataMember(Order = 2)]
+    public Dictionary<string, List<double>> ResultSet { get; set; }
+}

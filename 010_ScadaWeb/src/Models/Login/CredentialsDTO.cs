@@ -1,0 +1,7 @@
+namespace Scada.Web.Models.Login;
+
+public class CredentialsDTO
+{
+    public string Username { get; set; }
+    public string Password { get; set; }
+}
