@@ -18,13 +18,37 @@ public class DataCodec
     public static byte[] Encode<T>(T val, out PayloadType type)
     {
         // When T is object the runtime type of val picks the payload type, so a null val throws
-        // here; types missing from the map fall back to PayloadType.Default.
+        // here; types missing from the map fall back to PayloadType.Default and are refused.
         type = typeof(T) == typeof(object) ?
             PayloadTypeExtensions.GetPayloadType(val.GetType()) : PayloadTypeExtensions.GetPayloadType<T>();
-        type.IsValid();
-        return [];
+        if (!type.IsValid())
+            throw new NotSupportedException($"Type {typeof(T).Name} has no payload type to encode.");
 
+        // Each value is written in the width the matching DecodeAs... method reads back.
+        object value = val!;
+        return type switch
+        {
+            PayloadType.Boolean => ToByteArray([(bool)value]),
+            PayloadType.SignedInteger => ToByteArray(Convert.ToInt64(value)),
+            PayloadType.UnsignedInteger => ToByteArray(Convert.ToUInt64(value)),
+            PayloadType.FloatingPoint => ToByteArray(Convert.ToDouble(value)),
+            PayloadType.DateTime => ToByteArray((DateTime)value),
+            PayloadType.String => ToByteArray((string)value),
+            PayloadType.Struct => ToByteArray((JsonElement)value),
+            PayloadType.BooleanArray => ToByteArray((bool[])value),
+            PayloadType.SignedIntegerArray => ToByteArray(ConvertItems(value, Convert.ToInt64)),
+            PayloadType.UnsignedIntegerArray => ToByteArray(ConvertItems(value, Convert.ToUInt64)),
+            PayloadType.FloatingPointArray => ToByteArray(ConvertItems(value, Convert.ToDouble)),
+            PayloadType.DateTimeArray => ToByteArray((DateTime[])value),
+            _ => ToByteArray((string[])value)
+        };
     }
+
+    /// <summary>
+    /// 将数组的每个元素转换为指定类型
+    /// </summary>
+    private static TItem[] ConvertItems<TItem>(object array, Func<object, TItem> convert) =>
+        ((Array)array).Cast<object>().Select(convert).ToArray();
 
     /// <summary>
     /// 转换DateTime到字节数组
