@@ -17,7 +17,7 @@ public static class ResourceReader
         // it; if none matches the name becomes null.
         resourceName = names.FirstOrDefault(x => x.EndsWith(resourceName));
 
-        using (var stream = assembly.GetManifestResourceStream(resourceName))
+        using (var stream = resourceName == null ? null : assembly.GetManifestResourceStream(resourceName))
         {
             // Reached when no resource matched the suffix.
             if (stream == null)
