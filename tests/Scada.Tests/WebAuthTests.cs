@@ -8,7 +8,6 @@ using Jwt.Core.Entities;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Scada.Web.Models;
-using Xunit;
 
 namespace Scada.Tests;
 

@@ -9,7 +9,6 @@ using Scada.Web;
 using Scada.Web.Dto.View;
 using Scada.Web.Extensions;
 using Scada.Web.Services;
-using Xunit;
 
 namespace Scada.Tests;
 
