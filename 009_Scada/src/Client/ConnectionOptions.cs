@@ -1,3 +1,5 @@
+using System.Xml;
+
 namespace Scada.Client;
 
 /// <summary>
@@ -14,4 +16,30 @@ public class ConnectionOptions
     public string Username { get; set; } = "";
 
     public string Password { get; set; } = "";
+
+    /// <summary>
+    /// Loads the options from the XML node; a missing child element keeps its value.
+    /// </summary>
+    public void LoadFromXml(XmlNode xmlNode)
+    {
+        ArgumentNullException.ThrowIfNull(xmlNode, nameof(xmlNode));
+
+        Host = xmlNode.GetChildAsString("Host", Host);
+        Port = xmlNode.GetChildAsInt("Port", Port);
+        Username = xmlNode.GetChildAsString("Username", Username);
+        Password = xmlNode.GetChildAsString("Password", Password);
+    }
+
+    /// <summary>
+    /// Saves the options in the XML element.
+    /// </summary>
+    public void SaveToXml(XmlElement xmlElem)
+    {
+        ArgumentNullException.ThrowIfNull(xmlElem, nameof(xmlElem));
+
+        xmlElem.AppendElem("Host", Host);
+        xmlElem.AppendElem("Port", Port);
+        xmlElem.AppendElem("Username", Username);
+        xmlElem.AppendElem("Password", Password);
+    }
 }

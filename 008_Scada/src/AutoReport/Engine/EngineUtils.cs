@@ -32,17 +32,17 @@ namespace Scada.AutoReport.Engine
             // The time part is dropped; Kind is kept.
             DateTime nowDate = nowDT.Date;
 
-            // StartOfPreviousWeek depends on the culture's first day of the week, while WeekAgo
-            // does not. AddMonths clamps the day: MonthAgo from day 31, after a 30-day month,
+            // LastWeek depends on the culture's first day of the week, while PastWeek
+            // does not. AddMonths clamps the day: PastMonth from day 31, after a 30-day month,
             // gives day 30. An unknown value throws, and the task is logged as failed.
             return startDate switch
             {
-                StartDate.StartOfCurrentDay => nowDate,
-                StartDate.StartOfPreviousDay => nowDate.AddDays(-1),
-                StartDate.WeekAgo => nowDate.AddDays(-7),
-                StartDate.StartOfPreviousWeek => nowDate.GetWeekStart(culture).AddDays(-7),
-                StartDate.MonthAgo => nowDate.AddMonths(-1),
-                StartDate.StartOfPreviousMonth => nowDate.GetMonthStart().AddMonths(-1),
+                StartDate.Today => nowDate,
+                StartDate.Yesterday => nowDate.AddDays(-1),
+                StartDate.PastWeek => nowDate.AddDays(-7),
+                StartDate.LastWeek => nowDate.GetWeekStart(culture).AddDays(-7),
+                StartDate.PastMonth => nowDate.AddMonths(-1),
+                StartDate.LastMonth => nowDate.GetMonthStart().AddMonths(-1),
                 _ => throw new NotImplementedException("Unknown start date.")
             };
         }

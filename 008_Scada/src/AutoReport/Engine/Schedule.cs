@@ -38,9 +38,9 @@ internal class Schedule
         // entries; an unknown mode never matches.
         bool daySatisfied = Options.Mode switch
         {
-            ScheduleMode.Daily => true,
-            ScheduleMode.Weekly => Options.DaysOfWeek[(int)timestamp.DayOfWeek],
-            ScheduleMode.Monthly => Options.DaysOfMonth.Contains(timestamp.Day),
+            ScheduleMode.EveryDay => true,
+            ScheduleMode.DaysOfWeek => Options.DaysOfWeek[(int)timestamp.DayOfWeek],
+            ScheduleMode.DaysOfMonth => Options.DaysOfMonth.Contains(timestamp.Day),
             _ => false
         };
 

@@ -6,7 +6,7 @@ namespace Scada.Data.Models;
 /// Represents a telecontrol command.
 /// </summary>
 [DataContract]
-public class TeleCommand
+public partial class TeleCommand
 {
     public TeleCommand()
     {
