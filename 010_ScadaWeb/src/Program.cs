@@ -1,4 +1,5 @@
 using DataBaseStorage;
+using DocumentStorage;
 using FenvoTro.Core.Extensions;
 using Jwt.Core;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
@@ -80,5 +81,10 @@ public class Program
         services.AddSingleton<RoleService>();
         services.AddScoped<ILoginService, LoginService>();
         services.AddScoped<ISessionLogoutService, SessionLogoutService>();
+
+        // JSON documents, in one LiteDB file in the Data folder beside the config
+        services.AddSingleton(_ => new DocumentContext(Path.Combine(webContext.AppDirs.ExeDir, "Data", "Documents.db")));
+        services.AddSingleton<JsonDataDocumentService>();
+        services.AddSingleton<JsonSchemaDocumentService>();
     }
 }
