@@ -6,9 +6,11 @@ using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Scada.Log;
+using Scada.Web.Code;
 using Scada.Web.Extensions;
 using Scada.Web.Services;
 using ScadaWeb.Abstractions.FenvoTro;
+using ScadaWeb.Abstractions.Main;
 
 namespace Scada.Web;
 
@@ -86,5 +88,11 @@ public class Program
         services.AddSingleton(_ => new DocumentContext(Path.Combine(webContext.AppDirs.ExeDir, "Data", "Documents.db")));
         services.AddSingleton<JsonDataDocumentService>();
         services.AddSingleton<JsonSchemaDocumentService>();
+
+        // Commands, sent as the signed-in user to the SCADA Server
+        services.AddSingleton<IWebInteraction>(_ => new WebInteraction(webConfigService.WebConfig.Server, webContext.Log));
+        services.AddScoped<IUserContext, UserContext>();
+        services.AddScoped<IAccessRightsControl, AccessRightsControl>();
+        services.AddScoped<ICommandService, CommandService>();
     }
 }

@@ -17,7 +17,7 @@ namespace Scada.Tests;
 /// </summary>
 public class WebAuthTests
 {
-    private static async Task<string> LoginAsync(HttpClient client)
+    internal static async Task<string> LoginAsync(HttpClient client)
     {
         HttpResponseMessage response = await client.PostAsJsonAsync("Api/Auth/Login",
             new { Username = "admin", Password = "scada" });
