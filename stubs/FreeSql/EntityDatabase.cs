@@ -58,6 +58,11 @@ public class EntityDatabase
         entityType.GetProperties().Where(p => p.CanRead && p.CanWrite).ToArray();
 
     /// <summary>
+    /// Tells whether the property is the Id of type long that holds the row ID.
+    /// </summary>
+    internal static bool IsRowId(PropertyInfo property) => property.Name == "Id" && property.PropertyType == typeof(long);
+
+    /// <summary>
     /// Creates the tables of the entity types that do not exist yet.
     /// </summary>
     public void SyncStructure(params Type[] entityTypes)
@@ -67,7 +72,7 @@ public class EntityDatabase
         foreach (Type entityType in entityTypes)
         {
             IEnumerable<string> columns = GetColumns(entityType).Select(p => $"\"{p.Name}\" " +
-                (p.Name == "Id" && p.PropertyType == typeof(long) ? "INTEGER PRIMARY KEY" : GetColumnType(p.PropertyType)));
+                (IsRowId(p) ? "INTEGER PRIMARY KEY" : GetColumnType(p.PropertyType)));
             using SqliteCommand command = connection.CreateCommand();
             command.CommandText = $"CREATE TABLE IF NOT EXISTS \"{GetTableName(entityType)}\" ({string.Join(", ", columns)})";
             command.ExecuteNonQuery();

@@ -34,7 +34,7 @@ public class Repository<T> where T : class, new()
     /// </summary>
     public Task<T> InsertAsync(T entity)
     {
-        PropertyInfo? idProp = _columns.FirstOrDefault(p => p.Name == "Id" && p.PropertyType == typeof(long));
+        PropertyInfo? idProp = _columns.FirstOrDefault(EntityDatabase.IsRowId);
         PropertyInfo[] columns = _columns.Where(p => p != idProp).ToArray();
 
         using SqliteConnection connection = _database.Open();
