@@ -4,19 +4,44 @@ using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
+using Jwt.Core;
 using Jwt.Core.Entities;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Internal;
 using Scada.Web.Models;
 
 namespace Scada.Tests;
 
 /// <summary>
 /// The Auth API of the web application, run through its Program. The tests share the JWT
-/// database file, so they stay in one class and run one after another.
+/// database file, so they stay in one class and run one after another, apart from the others,
+/// as one of them changes the working directory.
 /// </summary>
+[CollectionDefinition(nameof(WebAuthTests), DisableParallelization = true)]
+[Collection(nameof(WebAuthTests))]
 public class WebAuthTests
 {
+    private sealed class Clock : ISystemClock
+    {
+        public DateTimeOffset UtcNow { get; set; } = DateTimeOffset.UtcNow;
+    }
+
+    private sealed class FileJwtDBConfig(string fileName) : JwtDBConfig
+    {
+        public override string ConnectionString => $"Data Source={fileName}";
+    }
+
+    private static readonly JsonElement Roles = JsonSerializer.SerializeToElement(new[] { 1 });
+
+    private static JwtSettings Settings(int expires, int refreshExpires, bool keepData = false) => new()
+    {
+        SecretKey = "TheSecretKeyOfTheJwtTokenServiceTests2026!", Issuer = "i", Audience = "a",
+        Expires = expires, RefreshExpires = refreshExpires, KeepData = keepData
+    };
+
     internal static async Task<string> LoginAsync(HttpClient client)
     {
         HttpResponseMessage response = await client.PostAsJsonAsync("Api/Auth/Login",
@@ -134,5 +159,62 @@ public class WebAuthTests
 
         Assert.Equal("Bridavel Api", doc.RootElement.GetProperty("info").GetProperty("title").GetString());
         Assert.True(doc.RootElement.GetProperty("components").GetProperty("securitySchemes").TryGetProperty("Bearer", out _));
+    }
+
+    [Fact]
+    public void ExpiredTokenOfRefreshedSession_IsRefused_NewTokenAllowed()
+    {
+        JwtSettings settings = Settings(-60, 86400);
+        JwtTokenService service = new(new MemoryCache(new MemoryCacheOptions()), settings, null!);
+        string oldToken = service.GenerateToken("admin", "1", "admin", Roles);
+        settings.Expires = 600;
+        string newToken = service.RefreshToken(oldToken);
+
+        Assert.False(service.IsAllowed(oldToken, out _, out _));
+        Assert.True(service.IsAllowed(newToken, out _, out string? userId));
+        Assert.Equal("1", userId);
+    }
+
+    [Fact]
+    public void ExpiredToken_RefreshableForRefreshExpiresOnly()
+    {
+        Clock clock = new();
+        JwtTokenService service = new(new MemoryCache(new MemoryCacheOptions { Clock = clock }), Settings(600, 86400), null!);
+        string token = service.GenerateToken("admin", "1", "admin", Roles);
+
+        clock.UtcNow += TimeSpan.FromSeconds(1300);
+        Assert.True(service.IsAllowedToRefresh(token));
+        clock.UtcNow += TimeSpan.FromDays(1);
+        Assert.False(service.IsAllowedToRefresh(token));
+    }
+
+    [Fact]
+    public async Task KeepData_FailingDatabase_ReloadFaultsWithoutEndingProcess()
+    {
+        string fileName = Path.GetTempFileName();
+        JwtDb db = new(new FileJwtDBConfig(fileName));
+        File.WriteAllText(fileName, "not a database");
+
+        JwtTokenService service = new(new MemoryCache(new MemoryCacheOptions()), Settings(600, 86400, true), db);
+        await Assert.ThrowsAsync<SqliteException>(service.ReloadTokenAsync);
+        File.Delete(fileName);
+    }
+
+    [Fact]
+    public async Task JwtDb_OtherWorkingDirectory_OpensDatabaseInBaseDirectory()
+    {
+        string workDir = Directory.GetCurrentDirectory();
+        Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory().FullName);
+        SqliteConnection.ClearAllPools();
+        try
+        {
+            JwtDb db = new(new JwtDBConfig());
+            await db.GetRepository<JwtRefreshTokenEntity>().InsertAsync(
+                new JwtRefreshTokenEntity { Jti = "cwd", SessionId = "cwd", ValidTo = DateTime.Now.AddDays(-30) });
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(workDir);
+        }
     }
 }

@@ -30,8 +30,9 @@ namespace Jwt.Core
             if (_settings.KeepData)
             {
                 // This is fire-and-forget: the constructor returns before the reload finishes, so
-                // tokens checked right after startup may not find their session yet.
-                ReloadTokenAsync();
+                // tokens checked right after startup may not find their session yet. A failed reload
+                // stays in the returned task and leaves the cache empty.
+                _ = ReloadTokenAsync();
             }
 
         }
@@ -39,10 +40,9 @@ namespace Jwt.Core
         // 将jti添加到白名单
         public void AddTolist(string jti, string sessionId, DateTime validTo,string userId)
         {
-            // The entry stays in the cache Expires seconds past the token's expiry. Example:
-            // Expires 600 keeps it for 20 minutes after issue, which is the window in which
-            // RefreshToken still accepts the session.
-            _memoryCache.Set(sessionId, validTo, validTo.AddSeconds(_settings.Expires));
+            // The entry stays in the cache RefreshExpires seconds past the token's expiry, which is
+            // the window in which RefreshToken still accepts the session.
+            _memoryCache.Set(sessionId, validTo, validTo.AddSeconds(_settings.RefreshExpires));
             if (_settings.KeepData)
             {
                 // 储存
@@ -56,18 +56,19 @@ namespace Jwt.Core
         }
 
         /// <summary>
-        /// async void: exceptions thrown here are not observed by the caller.
+        /// Exceptions thrown here are kept in the returned task.
         /// </summary>
-        public async void ReloadTokenAsync()
+        public async Task ReloadTokenAsync()
         {
             var repo = _db.GetRepository<JwtRefreshTokenEntity>();
             DateTime limit = DateTime.Now.AddSeconds(-_settings.RefreshExpires);
             await repo.DeleteAsync(x => x.ValidTo < limit);
-            (await repo.Select.ToListAsync()).ForEach(x =>
+            // Rows are taken oldest first, so the newest row of a refreshed session stays cached.
+            (await repo.Select.ToListAsync()).OrderBy(x => x.ValidTo).ToList().ForEach(x =>
            {
                // The cache lifetime is rebuilt the same way as in AddTolist so that reloaded
                // sessions expire at the same moment as those issued before the restart.
-               _memoryCache.Set(x.SessionId, x.ValidTo, x.ValidTo.AddSeconds(_settings.Expires));
+               _memoryCache.Set(x.SessionId, x.ValidTo, x.ValidTo.AddSeconds(_settings.RefreshExpires));
            });
         }
         /// <summary>
@@ -130,7 +131,9 @@ namespace Jwt.Core
             sessionId = null;
             userId = null;
 
-            if (HasValidSignature(token) &&
+            // The token's own lifetime is checked as well as the session's newest expiry, so an
+            // older token of a refreshed session is refused once it has expired.
+            if (ValidateToken(token, out _) != null &&
                 token.GetClaim("sid", out sessionId) &&
                 token.GetClaim("sub", out userId) &&
                 _memoryCache.TryGetValue<DateTime>(sessionId!, out var validTime) && DateTime.Now <= validTime)
@@ -165,7 +168,7 @@ namespace Jwt.Core
         public bool IsAllowedToRefresh(string token)
         {
             // Only requires the session entry to still be in the cache, so an expired access token
-            // can be refreshed until the entry is evicted Expires seconds after its expiry.
+            // can be refreshed until the entry is evicted RefreshExpires seconds after its expiry.
             if (HasValidSignature(token) && token.GetClaim("sid", out var sessionId))
             {
                 if (_memoryCache.TryGetValue<DateTime>(sessionId!, out _))

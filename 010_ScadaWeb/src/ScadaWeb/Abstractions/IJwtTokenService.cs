@@ -18,7 +18,7 @@ namespace ScadaWeb.Abstractions
         /// <summary>
         /// 从数据库重新加载会话
         /// </summary>
-        void ReloadTokenAsync();
+        Task ReloadTokenAsync();
 
         /// <summary>
         /// 使Token无效并返回SessionId

@@ -13,11 +13,11 @@ namespace Jwt.Core.Entities
         public override FreeSql.DataType DbType => FreeSql.DataType.Sqlite;
 
         /// <summary>
-        /// The path is relative to the working directory, while Init creates the folder under the
-        /// application base directory; these are the same only when the app runs from its own
-        /// folder.
+        /// The database lies in the folder that Init creates under the application base directory,
+        /// whatever the working directory.
         /// </summary>
-        public override string ConnectionString => "Data Source=./.tempData/JwtDB.db;Version=3;";
+        public override string ConnectionString =>
+            $"Data Source={Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".tempData", "JwtDB.db")};Version=3;";
 
         /// <summary>
         /// The RefreshToken table schema is created or updated from the entity on startup.
