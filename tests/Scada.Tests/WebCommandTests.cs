@@ -3,11 +3,14 @@ using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Net.Sockets;
 using System.Text.Json;
+using DataBaseStorage;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
+using Scada.Data.Entities;
 using Scada.Data.Models;
+using Scada.Web.Code;
 using Scada.Web.Dto.Command;
 using Scada.Web.Models;
 using Scada.Web.Services;
@@ -183,5 +186,22 @@ public class WebCommandTests : IClassFixture<ScadaServerFixture>
     {
         using WebApplicationFactory<Scada.Web.Program> factory = CreateWeb(_server.GrpcPort);
         Assert.Equal(expectedName, factory.Services.GetRequiredService<IWebInteraction>().GetUserByID(userID)?.Name);
+    }
+
+    // Roles of the static data: 1 Administrator, 3 Guest, 4 Disabled (not enabled).
+    [Theory]
+    [InlineData(1, true, true, true)]
+    [InlineData(3, true, true, false)]
+    [InlineData(4, true, false, false)]
+    [InlineData(1, false, false, false)]
+    public void AccessRightsControl_GrantsByUserAndRole(int roleId, bool userEnabled, bool canView, bool canCommand)
+    {
+        StaticDataContext staticData = new();
+        staticData.User.Add(new User { ID = 5, Name = "user", RoleID = roleId, Enabled = userEnabled });
+        AccessRightsControl control = new(null!, null!, null!, null!, staticData);
+
+        Assert.Equal(canView, control.CanAccessView(5, 1));
+        Assert.Equal(canCommand, control.CanIssueCommand(5, 101));
+        Assert.False(control.CanAccessView(99, 1) || control.CanIssueCommand(99, 101));
     }
 }

@@ -28,16 +28,15 @@ public class DatabaseService
         // 定期清理过期会话
         CleanupExpiredSessions();
 
-        if (_sessionCache.TryGetValue(sid, out DateTime expiryTime))
+        // 取出并移除会话，同一会话只有一个请求能取到
+        if (_sessionCache.TryRemove(sid, out DateTime expiryTime))
         {
             // 检查会话是否有效 (当前时间 - 创建时间 <= 过期时长)
             if (DateTime.UtcNow - expiryTime <= _sessionExpiration)
             {
-                _sessionCache.TryRemove(sid, out _);
                 return true;
             }
-            // 会话已过期，移除
-            _sessionCache.TryRemove(sid, out _);
+            // 会话已过期，已移除
         }
 
         return false;

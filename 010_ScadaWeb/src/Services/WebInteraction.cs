@@ -53,11 +53,11 @@ internal sealed class WebInteraction : IWebInteraction, IDisposable
     /// </summary>
     private bool Reconnect()
     {
-        if ((DateTime.UtcNow - _lastReconnectAttempt).TotalSeconds < ReconnectIntervalSec)
-            return false;
-
         lock (_sync)
         {
+            if ((DateTime.UtcNow - _lastReconnectAttempt).TotalSeconds < ReconnectIntervalSec)
+                return false;
+
             try
             {
                 _log.WriteWarning("[WebInteraction] Reconnecting channel...");
