@@ -42,21 +42,24 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
 
             #region 加载动态库
             // The assembly is looked up in the "Drv" folder under the application base directory;
-            // if it is absent the constructor returns early, leaving _acpAssembly and _helper
-            // null.
+            // if it is absent _acpAssembly stays null, so no variable can be read or written.
             string dllPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Drv", "sinsegye.acpsharp.dll");
             if (!File.Exists(dllPath))
             {
                 Console.WriteLine($"DLL 未找到: {dllPath}");
-                return;
             }
-
-            _acpAssembly = System.Reflection.Assembly.LoadFrom(dllPath);
+            else
+            {
+                _acpAssembly = System.Reflection.Assembly.LoadFrom(dllPath);
+            }
             #endregion
             var lineConfig = new AcpLineConfig();
             // Connection options come from the line-level config file, so all devices on one comm
-            // line share them; a load failure is not checked here.
-            lineConfig.Load(Storage, AcpLineConfig.GetFileName(LineContext.CommLineNum), out string errMsg);
+            // line share them; a load failure is logged and the default options are used.
+            if (!lineConfig.Load(Storage, AcpLineConfig.GetFileName(LineContext.CommLineNum), out string errMsg))
+            {
+                Log.WriteLine(errMsg);
+            }
             // The device config is only created here and is filled later in OnCommLineStart, so
             // ReadConfigs and WriteConfig must not be used before that.
             config = new AcpDeviceConfig();
@@ -80,9 +83,13 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
                     // unknown DataType throws here and ends the session.
                     if (CreateInstance(KnownTypes.Types[readConfig.DataType].Item1, readConfig.IsArray, Convert.ToInt32(readConfig.DataLen), out IPlcOpenType plc, out string error))
                     {
-                        // The read error is not checked, so a failed read still publishes whatever
-                        // value the instance holds.
-                        _helper.Client.ReadVar(readConfig.VarName, plc, out string eror);
+                        // Without a connection or on a failed read the tag gets no value and
+                        // status 0 instead of the value that the instance holds.
+                        if (_helper.Client == null || !_helper.Client.ReadVar(readConfig.VarName, plc, out string eror))
+                        {
+                            DeviceData.Set(readConfig.TagCode, null, 0);
+                            continue;
+                        }
                         if (readConfig.IsArray)
                         {
                             var sw = plc.GetType();
@@ -147,7 +154,8 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
             }
             else
             {
-                if (FindCommandConfig(cmd, out WriteConfig writeConfig) == false)
+                if (FindCommandConfig(cmd, out WriteConfig writeConfig) == false ||
+                    !KnownTypes.Types.ContainsKey(writeConfig.DataType))
                 {
                     Log.WriteLine(Lang.CommPhrases.InvalidCommand);
                 }
@@ -209,7 +217,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
                 error = Lang.CommPhrases.InvalidCommand;
                 return false;
             }
-            var type = _acpAssembly.GetType(plcdataType);
+            var type = _acpAssembly?.GetType(plcdataType);
 
             if (type == null)
             {
@@ -277,7 +285,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
         {
             plc = null;
             error = null;
-            var dataType = _acpAssembly.GetType(plcdataType);
+            var dataType = _acpAssembly?.GetType(plcdataType);
             if (dataType == null)
             {
                 error = $"dataType {plcdataType} is null";
@@ -344,11 +352,15 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
         }
         public override void OnCommLineStart()
         {
-            // Command maps are built only if the device config loads; otherwise cmdByCode stays
-            // null and every command is reported as invalid.
+            // Command maps are built only if the device config loads; otherwise the error is
+            // logged, cmdByCode stays null and every command is reported as invalid.
             if (config.Load(Storage, AcpDeviceConfig.GetFileName(DeviceNum), out string errMsg))
             {
                 InitCommandMaps();
+            }
+            else
+            {
+                Log.WriteLine(errMsg);
             }
         }
     }

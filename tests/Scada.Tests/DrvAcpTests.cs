@@ -89,6 +89,39 @@ public class DrvAcpTests : IDisposable
         Assert.Equal(new[] { 1, 2, 3 }, (int[])device.DeviceData.Get("Set").Value!);
     }
 
+    // 127.0.0.1 is a controller without the variables; remote-plc can't be reached.
+    [Theory]
+    [InlineData("127.0.0.1")]
+    [InlineData("remote-plc")]
+    public void Session_FailedRead_GivesTagNoValueAndStatus0(string host)
+    {
+        DeviceLogic device = StartDevice(host: host);
+        device.Session();
+        Assert.Equal((null, 0), device.DeviceData.Get("Speed"));
+    }
+
+    [Fact]
+    public void MissingControllerLibrary_SessionAndCommandFinishWithError()
+    {
+        string dllPath = Path.Combine(AppContext.BaseDirectory, "Drv", "sinsegye.acpsharp.dll");
+        File.Move(dllPath, dllPath + ".off");
+        try
+        {
+            DeviceLogic device = StartDevice();
+            device.Session();
+            Send(device, "SetSpeed", new Payload { Type = PayloadType.SignedInteger, Int32 = 42 });
+
+            Assert.Equal((null, 0), device.DeviceData.Get("Speed"));
+            Assert.Contains("Acp WriteVar Error Speed", LogText);
+            Assert.Equal(1, device.CommandCount);
+            Assert.Equal(5, ReadSpeed());
+        }
+        finally
+        {
+            File.Move(dllPath + ".off", dllPath);
+        }
+    }
+
     [Theory]
     [InlineData("[7]", new[] { 7, 0, 0 })]
     [InlineData("[7, 8, 9, 10]", new[] { 7, 8, 9 })]
