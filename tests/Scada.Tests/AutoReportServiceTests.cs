@@ -75,10 +75,14 @@ public class AutoReportServiceTests
             ".*Normal program execution is impossible.*Auto Report is stopped", File.ReadAllText(logFileName));
     }
 
-    [Fact]
-    public void TaskRunWritesPacksAndMailsReport()
+    // The report time zone: the server's own, and one whose date changes at another moment.
+    [Theory]
+    [InlineData("")]
+    [InlineData("Asia/Tokyo")]
+    public void TaskRunWritesPacksAndMailsReport(string timeZoneId)
     {
         CoreLogic logic = Prepare();
+        Call(logic, "SetReportTimeZone", timeZoneId);
         ExecuteTask(logic);
 
         string subdir = Path.Combine(dir, "Reports", "Daily", DateTime.Now.ToString("yyyy-MM-dd"));
@@ -91,13 +95,40 @@ public class AutoReportServiceTests
         string[] content = new StreamReader(entry.Open()).ReadToEnd().Split(' ');
         DateTime startTime = DateTime.Parse(content[0], null, DateTimeStyles.RoundtripKind);
         Assert.Equal(DateTimeKind.Utc, startTime.Kind);
-        Assert.Equal(DateTime.Today.AddDays(-1).ToUniversalTime(), startTime);
+        TimeZoneInfo zone = Get<TimeZoneInfo>(logic, "reportTimeZone");
+        DateTime zoneToday = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, zone).Date;
+        Assert.Equal(TimeZoneInfo.ConvertTimeToUtc(zoneToday.AddDays(-1), zone), startTime);
         Assert.Equal(startTime.AddDays(1), DateTime.Parse(content[1], null, DateTimeStyles.RoundtripKind));
         Assert.Equal("v", content[2]);
 
         TeleCommand command = Assert.Single(Get<ScadaClient>(logic, "scadaClient").SentCommands);
         Assert.Equal(102, command.CnlNum);
         Assert.Equal("ops@example.com;Reports;;\n" + arcFileName, Encoding.UTF8.GetString(command.CmdData));
+    }
+
+    [Fact]
+    public void FailedTableDownloadIsRepeatedByNextTask()
+    {
+        CoreLogic logic = Prepare();
+        Get<ScadaClient>(logic, "scadaClient").DataDir = dir;
+        File.WriteAllText(Path.Combine(dir, "cnl.dat"), "not a table");
+        object?[] args = [null, DateTime.MinValue];
+
+        Assert.False((bool)Call(logic, "RefreshConfigDatabase", args)!);
+        Assert.False((bool)Call(logic, "RefreshConfigDatabase", args)!);
+        Assert.Null(args[0]);
+    }
+
+    [Fact]
+    public void PackingFailureKeepsReportFiles()
+    {
+        CoreLogic logic = Prepare();
+        string reportFileName = Path.Combine(dir, "Rep.html");
+        File.WriteAllText(reportFileName, "report");
+
+        Assert.False((bool)Call(logic, "PackReports",
+            new List<string> { reportFileName, Path.Combine(dir, "Missing.html") }, Path.Combine(dir, "Reports.zip"))!);
+        Assert.True(File.Exists(reportFileName));
     }
 
     [Theory]

@@ -598,7 +598,7 @@ namespace Scada.AutoReport.Engine
                     if (lastWriteTime < fileInfo.LastWriteTime)
                     {
                         // The stored time is advanced before the download, so a later call with
-                        // the same time counts as unchanged.
+                        // the same time counts as unchanged; a failed download resets it.
                         lastWriteTime = fileInfo.LastWriteTime;
                     }
                     else
@@ -646,8 +646,10 @@ namespace Scada.AutoReport.Engine
                 log.WriteError(ex, Locale.IsRussian ?
                     "Ошибка при приёме базы конфигурации, таблица {0}" :
                     "Error receiving the configuration database, the {0} table", tableName);
-                // The partial dataset is discarded rather than kept.
+                // The partial dataset is discarded rather than kept, and the next call downloads
+                // the tables again.
                 configDataset = null;
+                lastWriteTime = DateTime.MinValue;
                 return false;
             }
         }
@@ -711,11 +713,10 @@ namespace Scada.AutoReport.Engine
                 if (taskItem.Args == null)
                 {
                     // The start date is taken from the current time in the report time zone and
-                    // then converted to UTC, as the asserts below require.
-                    DateTime localStartTime = EngineUtils
+                    // then converted from that zone to UTC, as the asserts below require.
+                    DateTime localStartTime = TimeZoneInfo.ConvertTimeToUtc(EngineUtils
                         .GetActualStartDate(TimeZoneInfo.ConvertTimeFromUtc(utcNow, reportTimeZone),
-                            taskOptions.StartDate, reportCulture)
-                        .ToUniversalTime();
+                            taskOptions.StartDate, reportCulture), reportTimeZone);
                     // GetEndTime receives the start by ref and may adjust it, so startTime is
                     // assigned only afterwards.
                     endTime = ReportUtils.GetEndTime(ref localStartTime, taskOptions.Period, taskOptions.PeriodUnit);
@@ -886,9 +887,11 @@ namespace Scada.AutoReport.Engine
                     {
                         archive.CreateEntryFromFile(reportFileName, Path.GetFileName(reportFileName),
                             CompressionLevel.Optimal);
-                        // Each source file is deleted as soon as its entry has been written.
-                        File.Delete(reportFileName);
                     }
+
+                    // The source files are deleted only when every entry has been written, so a
+                    // failure leaves them to be mailed.
+                    reportFileNames.ForEach(File.Delete);
 
                     log.WriteAction(Locale.IsRussian ?
                         "Отчёты упакованы в архив {0}" :
