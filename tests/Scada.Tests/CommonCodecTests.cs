@@ -99,5 +99,8 @@ public class CommonCodecTests
         Assert.Equal(PayloadType.UnsignedIntegerArray, PayloadTypeExtensions.GetPayloadType<byte[]>());
         Assert.Equal(PayloadType.Default, PayloadTypeExtensions.GetPayloadType(typeof(decimal)));
         Assert.Equal(typeof(bool), PayloadTypeExtensions.GetTypeByPayLoadType(PayloadType.Boolean));
+        Assert.Equal([typeof(long), typeof(ulong), typeof(double)],
+            new[] { PayloadType.SignedInteger, PayloadType.UnsignedInteger, PayloadType.FloatingPoint }
+                .Select(PayloadTypeExtensions.GetTypeByPayLoadType));
     }
 }

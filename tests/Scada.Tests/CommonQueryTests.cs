@@ -72,6 +72,7 @@ public class CommonQueryTests
     public static TheoryData<string, string> BadRequests => new()
     {
         { "NoCnls", "Cnls" },
+        { "NullCnls", "Cnls" },
         { "NoTimes", "TimeStart" },
         { "EndBeforeStart", "TimeEnd must be" },
         { "ZeroDuration", "Duration must be greater than 0 when Mode is Recent." }
@@ -98,6 +99,7 @@ public class CommonQueryTests
             switch (fault)
             {
                 case "NoCnls": r.Cnls = new List<string>(); break;
+                case "NullCnls": r.Cnls = null; break;
                 case "NoTimes": r.TimeStart = null; break;
                 case "EndBeforeStart": r.TimeEnd = Utc(2023, 1, 1); break;
                 default: r.Mode = QueryMode.Recent; r.Duration = 0; break;

@@ -47,6 +47,7 @@ public class CommonUtilTests
         Assert.Empty(Read<string[]>("\" \"", new FlexibleArrayJsonConverterFactory()));
         Assert.Equal([Unit.Hour, Unit.Day], Read<Unit[]>("\"hour,DAY\"", new FlexibleArrayJsonConverterFactory()));
         Assert.Throws<JsonException>(() => Read<int[]>("true", new FlexibleArrayJsonConverterFactory()));
+        Assert.Equal("[1,2,3]", Write(new[] { 1, 2, 3 }, new FlexibleArrayJsonConverterFactory()));
     }
 
     [Theory]
@@ -77,15 +78,15 @@ public class CommonUtilTests
     }
 
     [Fact]
-    public void LocalDateTimeConverter_WritesInTheZoneAndReadsLocalTimeAsUtc()
+    public void LocalDateTimeConverter_WritesInTheZoneAndReadsItBackAsUtc()
     {
-        var converter = new LocalDateTimeConverter(timeZoneId: "UTC");
+        var converter = new LocalDateTimeConverter(timeZoneId: "Asia/Tokyo");
         var time = new DateTime(2024, 1, 2, 3, 4, 5);
-        Assert.Equal("\"2024-01-02 03:04:05\"", Write(DateTime.SpecifyKind(time, DateTimeKind.Utc), converter));
-        Assert.Equal("\"2024-01-02 03:04:05\"", Write(time, converter));
+        Assert.Equal("\"2024-01-02 12:04:05\"", Write(DateTime.SpecifyKind(time, DateTimeKind.Utc), converter));
+        Assert.Equal("\"2024-01-02 12:04:05\"", Write(time, converter));
 
-        DateTime read = Read<DateTime>("\"2024-01-02 03:04:05\"", converter);
-        Assert.Equal(DateTime.SpecifyKind(time, DateTimeKind.Local).ToUniversalTime(), read);
+        DateTime read = Read<DateTime>("\"2024-01-02 12:04:05\"", converter);
+        Assert.Equal(DateTime.SpecifyKind(time, DateTimeKind.Utc), read);
         Assert.Equal(DateTimeKind.Utc, read.Kind);
         Assert.Equal(default, Read<DateTime>("\" \"", converter));
     }

@@ -324,7 +324,11 @@ public class DataCodec
     /// </summary>
     /// <param name="bytes"></param>
     /// <returns></returns>
-    public static JsonElement DecodeAsJsonElement(byte[] bytes) => JsonDocument.Parse(bytes).RootElement.Clone();
+    public static JsonElement DecodeAsJsonElement(byte[] bytes)
+    {
+        using JsonDocument document = JsonDocument.Parse(bytes);
+        return document.RootElement.Clone();
+    }
 
     /// <summary>
     /// 转换字符串到字节数组

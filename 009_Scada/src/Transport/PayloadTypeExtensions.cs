@@ -63,7 +63,7 @@ public static class PayloadTypeExtensions
     /// </summary>
     /// <param name="payload"></param>
     /// <returns></returns>
-    public static Type GetTypeByPayLoadType(PayloadType payload) => TypeToPayloadType.FirstOrDefault(s => s.Value == payload).Key;
+    public static Type GetTypeByPayLoadType(PayloadType payload) => TypeToPayloadType.LastOrDefault(s => s.Value == payload).Key;
 
     /// <summary>
     /// 获取所有定义的<see cref="PayloadType"/>

@@ -11,7 +11,9 @@ public class QueryTrendRequestValidator : AbstractValidator<QueryTrendRequest>
 {
     public QueryTrendRequestValidator()
     {
+        // Cascade stops at a failed NotNull, so a missing list gives only that error.
         RuleFor(x => x.Cnls)
+            .Cascade(CascadeMode.Stop)
             .NotNull()
             .WithMessage("Cnls cannot be null.")
             .Must(x => x.Count > 0)

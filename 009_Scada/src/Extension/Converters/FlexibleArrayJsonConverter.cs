@@ -73,7 +73,13 @@ public class FlexibleArrayJsonConverter<T> : JsonConverter<T[]>
 
     public override void Write(Utf8JsonWriter writer, T[] value, JsonSerializerOptions options)
     {
-        JsonSerializer.Serialize(writer, value, options);
+        // The elements are written one by one, as the array itself would come back to this converter.
+        writer.WriteStartArray();
+        foreach (T item in value)
+        {
+            JsonSerializer.Serialize(writer, item, options);
+        }
+        writer.WriteEndArray();
     }
 
     // 类型转换辅助方法

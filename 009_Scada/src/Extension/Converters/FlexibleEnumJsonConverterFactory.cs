@@ -38,13 +38,13 @@ public class FlexibleEnumJsonConverterFactory : JsonConverterFactory
         /// </summary>
         private static readonly Dictionary<string, T> _nameMap;
         private static readonly Dictionary<string, T> _enumMemberMap;
-        private static readonly Dictionary<int, T> _valueMap;
+        private static readonly Dictionary<long, T> _valueMap;
 
         static FlexibleEnumJsonConverterInner()
         {
             _nameMap = new Dictionary<string, T>(StringComparer.OrdinalIgnoreCase);
             _enumMemberMap = new Dictionary<string, T>(StringComparer.OrdinalIgnoreCase);
-            _valueMap = new Dictionary<int, T>();
+            _valueMap = new Dictionary<long, T>();
 
             foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static))
             {
@@ -52,9 +52,8 @@ public class FlexibleEnumJsonConverterFactory : JsonConverterFactory
                 var enumValue = (T)field.GetValue(null)!;
 
                 _nameMap[name] = enumValue;
-                // Convert.ToInt32 overflows for enums whose values exceed int range, such as large
-                // long or uint members.
-                var intVal = Convert.ToInt32(enumValue);
+                // Values are kept as long, so uint and long members fit.
+                var intVal = Convert.ToInt64(enumValue);
                 // Members sharing a numeric value overwrite each other, so the last field wins.
                 _valueMap[intVal] = enumValue;
 
@@ -72,9 +71,9 @@ public class FlexibleEnumJsonConverterFactory : JsonConverterFactory
             switch (reader.TokenType)
             {
                 case JsonTokenType.Number:
-                    // Non-integer or out-of-range numbers throw from GetInt32 rather than giving
+                    // Non-integer or out-of-range numbers throw from GetInt64 rather than giving
                     // the message below.
-                    var intVal = reader.GetInt32();
+                    var intVal = reader.GetInt64();
                     if (_valueMap.TryGetValue(intVal, out var enumByInt))
                         return enumByInt;
                     throw new JsonException($"Cannot parse {typeof(T).Name} from numeric value {intVal}");
@@ -90,7 +89,7 @@ public class FlexibleEnumJsonConverterFactory : JsonConverterFactory
                         return nameVal;
 
                     // Only defined values are accepted; combined flags such as "3" are rejected.
-                    if (int.TryParse(strVal, out var parsedInt) &&
+                    if (long.TryParse(strVal, out var parsedInt) &&
                         _valueMap.TryGetValue(parsedInt, out var byIntStr))
                     {
                         return byIntStr;

@@ -40,16 +40,17 @@ namespace Scada.Extension.Converters
                 return default;
             
             
-            // 将格式化字符串解析为本地时间
+            // 将格式化字符串解析为 _tz 时区的时间
             var localTime = DateTime.Parse(
                 str,
                 /* no IFormatProvider */ 
                 null,
-                DateTimeStyles.AssumeLocal);
+                DateTimeStyles.None);
 
-            // Reads give UTC while writes show _tz time, so the pair round-trips only when _tz is
-            // the local zone.
-            return localTime.ToUniversalTime();
+            // A time without an offset is _tz time, as writes show it, so the pair round-trips.
+            return localTime.Kind == DateTimeKind.Unspecified
+                ? TimeZoneInfo.ConvertTimeToUtc(localTime, _tz)
+                : localTime.ToUniversalTime();
         }
         
         
@@ -60,15 +61,14 @@ namespace Scada.Extension.Converters
             JsonSerializerOptions options)
         {
 
-          // Unspecified values are taken as UTC; Local values are written as they are, without
-          // conversion to _tz.
+          // Unspecified values are taken as UTC; Local values are converted from the machine zone.
           DateTime time =  value.Kind switch
             {
                 DateTimeKind.Utc => TimeZoneInfo.ConvertTimeFromUtc(value, _tz),
                 DateTimeKind.Unspecified => TimeZoneInfo.ConvertTimeFromUtc(
                     DateTime.SpecifyKind(value, DateTimeKind.Utc), 
                     _tz),
-                DateTimeKind.Local => value,
+                DateTimeKind.Local => TimeZoneInfo.ConvertTime(value, _tz),
                 _ => value // 默认情况下直接返回原始时间
             };
 
