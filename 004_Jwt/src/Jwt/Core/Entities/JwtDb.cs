@@ -13,11 +13,16 @@ namespace Jwt.Core.Entities
         public override FreeSql.DataType DbType => FreeSql.DataType.Sqlite;
 
         /// <summary>
+        /// The folder of the database under the application base directory.
+        /// </summary>
+        private static string DataDir => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".tempData");
+
+        /// <summary>
         /// The database lies in the folder that Init creates under the application base directory,
         /// whatever the working directory.
         /// </summary>
         public override string ConnectionString =>
-            $"Data Source={Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".tempData", "JwtDB.db")};Version=3;";
+            $"Data Source={Path.Combine(DataDir, "JwtDB.db")};Version=3;";
 
         /// <summary>
         /// The RefreshToken table schema is created or updated from the entity on startup.
@@ -26,7 +31,7 @@ namespace Jwt.Core.Entities
 
         protected override void Init()
         {
-            Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".tempData"));
+            Directory.CreateDirectory(DataDir);
             AddEntity<JwtRefreshTokenEntity>();
         }
     }
