@@ -66,7 +66,7 @@ public sealed class ScadaLoggerProvider : ILoggerProvider
         {
             // LogLevel.None has the highest numeric value, so a minimum of None turns every level
             // off, and a message logged at None passes only when the minimum is also None.
-            return (int)logLevel >= (int)_minLevel;
+            return logLevel >= _minLevel;
         }
 
         public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception,
