@@ -61,7 +61,7 @@ public class Program
         services.AddHttpContextAccessor();
 
         // JWT sign-in: a request is admitted only while its session lives
-        services.AddJwtBearerAndAAuthentication(() => webConfigService.WebConfig.Jwt);
+        services.AddJwtBearerAndAuthentication(() => webConfigService.WebConfig.Jwt);
         services.AddSingleton<IAuthorizationHandler, JwtlistedHandler>();
         services.AddAuthorization(options =>
         {

@@ -14,10 +14,10 @@ namespace Jwt.Core
         private readonly IJwtTokenService _jwtTokenService;
         private readonly IHttpContextAccessor _httpContextAccessor;
 
-        public JwtlistedHandler(IJwtTokenService jwtTokenService, IHttpContextAccessor _httpContextAccessor)
+        public JwtlistedHandler(IJwtTokenService jwtTokenService, IHttpContextAccessor httpContextAccessor)
         {
             this._jwtTokenService = jwtTokenService;
-            this._httpContextAccessor = _httpContextAccessor;
+            this._httpContextAccessor = httpContextAccessor;
         }
 
         protected override Task HandleRequirementAsync(AuthorizationHandlerContext context, JwtlistedRequirement requirement)

@@ -38,7 +38,7 @@ namespace Jwt.Core
         }
 
         // 将jti添加到白名单
-        public void AddTolist(string jti, string sessionId, DateTime validTo,string userId)
+        public void AddToList(string jti, string sessionId, DateTime validTo,string userId)
         {
             // The entry stays in the cache RefreshExpires seconds past the token's expiry, which is
             // the window in which RefreshToken still accepts the session.
@@ -66,7 +66,7 @@ namespace Jwt.Core
             // Rows are taken oldest first, so the newest row of a refreshed session stays cached.
             (await repo.Select.ToListAsync()).OrderBy(x => x.ValidTo).ToList().ForEach(x =>
            {
-               // The cache lifetime is rebuilt the same way as in AddTolist so that reloaded
+               // The cache lifetime is rebuilt the same way as in AddToList so that reloaded
                // sessions expire at the same moment as those issued before the restart.
                _memoryCache.Set(x.SessionId, x.ValidTo, x.ValidTo.AddSeconds(_settings.RefreshExpires));
            });
@@ -112,12 +112,12 @@ namespace Jwt.Core
 
             // Claims are copied from the old token and the sid is reused, so the session identity
             // continues across the refresh while a new jti and expiry are issued.
-            token.GetClaim("sub", out var UserId);
+            token.GetClaim("sub", out var userId);
             token.GetClaim("name", out var name);
             token.GetClaim("displayName", out var displayName);
             token.GetPayloadValue("roles", out var roles);
             token.GetClaim("sid", out var sessionId);
-            return GenerateToken(name!, UserId!, displayName!, roles, sessionId!);
+            return GenerateToken(name!, userId!, displayName!, roles, sessionId!);
         }
         /// <summary>
         /// 判断token是否有效
@@ -184,11 +184,11 @@ namespace Jwt.Core
         /// </summary>
         /// <param name="username">用户名称</param>
         /// <param name="userId">用户Id</param>
-        /// <param name="dispalyName">用户显示名称</param>
+        /// <param name="displayName">用户显示名称</param>
         /// <param name="roles">用户角色列表</param>
         /// <param name="sessionId">session id</param>
         /// <returns>新的token</returns>
-        public string GenerateToken(string username, string userId, string dispalyName, JsonElement roles, string sessionId = "")
+        public string GenerateToken(string username, string userId, string displayName, JsonElement roles, string sessionId = "")
         {
             // An empty sessionId starts a new session; RefreshToken passes the existing one to
             // keep it.
@@ -206,7 +206,7 @@ namespace Jwt.Core
                 new Claim ("name",username),
                 new Claim(JwtRegisteredClaimNames.Jti, jti),
                 new Claim("sid", sessionId),
-                new Claim("displayName", dispalyName),
+                new Claim("displayName", displayName),
             };
             var validTo = DateTime.Now.AddSeconds(_settings.Expires);
             var token = new JwtSecurityToken(_settings.Issuer,
@@ -216,7 +216,7 @@ namespace Jwt.Core
                 signingCredentials: creds);
             // The session is registered before the token string is written, so a caller never
             // receives a token whose session has not yet been cached.
-            AddTolist(jti, sessionId, validTo,userId);
+            AddToList(jti, sessionId, validTo,userId);
             // roles is set as a raw JsonElement payload entry, not as a claim, so it keeps its
             // JSON shape; GetPayloadValue reads it back the same way.
             token.Payload["roles"] = roles;
@@ -232,7 +232,6 @@ namespace Jwt.Core
         {
             var key = new SymmetricSecurityKey(System.Text.Encoding.UTF8.GetBytes(_settings.SecretKey));
             var creds = new SigningCredentials(key, SecurityAlgorithms.HmacSha256);
-            Guid.NewGuid().ToString();
             var token = new JwtSecurityToken(issuer: _settings.Issuer,
             audience: _settings.Audience,
             claims: claims,

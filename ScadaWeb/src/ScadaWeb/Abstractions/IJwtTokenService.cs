@@ -13,7 +13,7 @@ namespace ScadaWeb.Abstractions
         /// <summary>
         /// 将会话添加到白名单
         /// </summary>
-        void AddTolist(string jti, string sessionId, DateTime validTo, string userId);
+        void AddToList(string jti, string sessionId, DateTime validTo, string userId);
 
         /// <summary>
         /// 从数据库重新加载会话
@@ -48,7 +48,7 @@ namespace ScadaWeb.Abstractions
         /// <summary>
         /// 生成token
         /// </summary>
-        string GenerateToken(string username, string userId, string dispalyName, JsonElement roles, string sessionId = "");
+        string GenerateToken(string username, string userId, string displayName, JsonElement roles, string sessionId = "");
 
         /// <summary>
         /// 根据声明生成token

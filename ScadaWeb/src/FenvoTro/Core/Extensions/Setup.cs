@@ -10,7 +10,7 @@ namespace FenvoTro.Core.Extensions
 {
     public static class Setup
     {
-        public static IServiceCollection AddJwtBearerAndAAuthentication(this IServiceCollection services, Func<JwtSettings> getJwtSettings)
+        public static IServiceCollection AddJwtBearerAndAuthentication(this IServiceCollection services, Func<JwtSettings> getJwtSettings)
         {
             JwtSettings settings = getJwtSettings();
             // The same settings instance is used here for bearer validation and is registered for
