@@ -4,7 +4,7 @@ using Scada.Web.Services;
 
 namespace Scada.Web.Code
 {
-    public class AccessRightsControl : global::IAccessRightsControl
+    public class AccessRightsControl : IAccessRightsControl
     {
         /// <summary>
         /// 访客角色ID：只能访问界面，不能发送命令

@@ -11,11 +11,11 @@ namespace Scada.Web.Controllers;
 [Route("api/[controller]")]
 public class JsonDataController: ControllerBase
 {
-    private JsonDataDocumentService bg;
+    private JsonDataDocumentService _service;
 
     public JsonDataController(JsonDataDocumentService service)
     {
-        bg = service;
+        _service = service;
     }
 
     [HttpGet]
@@ -23,7 +23,7 @@ public class JsonDataController: ControllerBase
     {
         if (id.HasValue)
         {
-            var item = bg.GetById(id.Value);
+            var item = _service.GetById(id.Value);
             if (item != null)
                 return Ok(item.DataJson);
 
@@ -31,7 +31,7 @@ public class JsonDataController: ControllerBase
         }
 
         // 不传 id 则返回全部
-        var all = bg.GetAll();
+        var all = _service.GetAll();
         return Ok(ApiResult.Success(all));
     }
     
@@ -41,7 +41,7 @@ public class JsonDataController: ControllerBase
         if (input is null)
             return BadRequest(ApiResult.Fail("Input is null."));
 
-        bg.Insert(input);
+        _service.Insert(input);
         return Ok(ApiResult.Success(input));
     }
 
@@ -51,7 +51,7 @@ public class JsonDataController: ControllerBase
         if (input is null || input.Id == Guid.Empty)
             return BadRequest(ApiResult.Fail("Invalid input."));
 
-        bg.Update(input);
+        _service.Update(input);
         return Ok(ApiResult.Success(input));
     }
 
@@ -59,7 +59,7 @@ public class JsonDataController: ControllerBase
     [HttpPost("delete")]
     public IActionResult Delete([FromBody] Guid id)
     {
-        var ok = bg.Delete(id);
+        var ok = _service.Delete(id);
         return ok ? Ok(ApiResult.Success("Deleted")) : NotFound(ApiResult.Fail("Not found."));
     }
     
@@ -67,7 +67,7 @@ public class JsonDataController: ControllerBase
     [HttpPost("paged")]
     public IActionResult Paged([FromBody] PageQueryParams query)
     {
-        var result = bg.GetPaged(query);
+        var result = _service.GetPaged(query);
         return Ok(ApiResult.Success(result));
     }
     
@@ -77,14 +77,14 @@ public class JsonDataController: ControllerBase
         if (string.IsNullOrWhiteSpace(name))
             return BadRequest(ApiResult.Fail("Name is required."));
 
-        var exists = bg.ExistsByName(name);
+        var exists = _service.ExistsByName(name);
         return Ok(ApiResult.Success(exists));
     }
 
     [HttpGet("list")]
     public ApiResult<List<KeyValuePair<Guid, string>>> list(Guid? schemaId)
     {
-        var nameList = bg.GetNameList(schemaId).ToList();
+        var nameList = _service.GetNameList(schemaId).ToList();
         return ApiResult.Success(nameList);
     }
 }

@@ -29,10 +29,10 @@ public class DatabaseService
         CleanupExpiredSessions();
 
         // 取出并移除会话，同一会话只有一个请求能取到
-        if (_sessionCache.TryRemove(sid, out DateTime expiryTime))
+        if (_sessionCache.TryRemove(sid, out DateTime createTime))
         {
             // 检查会话是否有效 (当前时间 - 创建时间 <= 过期时长)
-            if (DateTime.UtcNow - expiryTime <= _sessionExpiration)
+            if (DateTime.UtcNow - createTime <= _sessionExpiration)
             {
                 return true;
             }

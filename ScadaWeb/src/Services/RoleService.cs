@@ -1,5 +1,5 @@
 using DataBaseStorage;
-using global::Scada.Data.Entities;
+using Scada.Data.Entities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,7 @@
 using Grpc.Net.Client;
 using ProtoBuf.Grpc.Client;
 using Scada.Client;
+using Scada.Consts;
 using Scada.Contract;
 using Scada.Data.Dto.Commands;
 using Scada.Data.Dto;
@@ -40,8 +41,8 @@ internal sealed class WebInteraction : IWebInteraction, IDisposable
     {
         _channel = GrpcChannel.ForAddress(_address, new GrpcChannelOptions
         {
-            MaxReceiveMessageSize = 128 * 1024 * 1024,
-            MaxSendMessageSize = 128 * 1024 * 1024,
+            MaxReceiveMessageSize = ServerConst.MaxMessageSize,
+            MaxSendMessageSize = ServerConst.MaxMessageSize,
         });
 
         _webService = GrpcClientFactory.CreateGrpcService<IWebInteractionContract>(_channel);
