@@ -15,12 +15,12 @@ namespace Scada.Web.Plugins.PlgMain.Controllers;
 public class CommandApiController
 {
     private readonly ICommandService _commandService;
-    private readonly IUserContext _user;
+    private readonly IUserContext _userContext;
 
-    public CommandApiController(ICommandService commandService, IUserContext user)
+    public CommandApiController(ICommandService commandService, IUserContext userContext)
     {
         _commandService = commandService;
-        _user = user;
+        _userContext = userContext;
     }
 
     [HttpPost]
@@ -28,7 +28,7 @@ public class CommandApiController
     {
         // The user ID comes from the signed-in context, not the request body, so commands always
         // run as the authenticated caller.
-        var results = await _commandService.ProcessCommandAsync(_user.UserEntity.UserID, request);
+        var results = await _commandService.ProcessCommandAsync(_userContext.UserEntity.UserID, request);
         
         // Echoes the request's own id so callers can match the results to their request.
         return ApiResult<CommandResponseDto>
