@@ -28,7 +28,7 @@ public class CommonCodecTests
     }
 
     [Fact]
-    public void TeleCommand_CopyTobuffer_WritesEncodedCommandAndAdvancesIndex()
+    public void TeleCommand_CopyToBuffer_WritesEncodedCommandAndAdvancesIndex()
     {
         var command = new TeleCommand(101, null!, 1) { CmdVal = 5 };
         byte[] expected = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(command));
@@ -36,7 +36,7 @@ public class CommonCodecTests
 
         byte[] buffer = new byte[expected.Length + 5];
         int index = 3;
-        command.CopyTobuffer(buffer, ref index);
+        command.CopyToBuffer(buffer, ref index);
 
         Assert.Equal(3 + expected.Length, index);
         Assert.Equal(expected, buffer[3..index]);
@@ -98,9 +98,9 @@ public class CommonCodecTests
 
         Assert.Equal(PayloadType.UnsignedIntegerArray, PayloadTypeExtensions.GetPayloadType<byte[]>());
         Assert.Equal(PayloadType.Default, PayloadTypeExtensions.GetPayloadType(typeof(decimal)));
-        Assert.Equal(typeof(bool), PayloadTypeExtensions.GetTypeByPayLoadType(PayloadType.Boolean));
+        Assert.Equal(typeof(bool), PayloadTypeExtensions.GetTypeByPayloadType(PayloadType.Boolean));
         Assert.Equal([typeof(long), typeof(ulong), typeof(double)],
             new[] { PayloadType.SignedInteger, PayloadType.UnsignedInteger, PayloadType.FloatingPoint }
-                .Select(PayloadTypeExtensions.GetTypeByPayLoadType));
+                .Select(PayloadTypeExtensions.GetTypeByPayloadType));
     }
 }

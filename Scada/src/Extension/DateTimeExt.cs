@@ -17,10 +17,10 @@ public static class DateTimeExt
         var dateTime = utcTime.AddHours(utcOffset);
 
         // 将 offset 时区转换成零时区的一天开始时间， 再将其转换为零时区才会得到正确的开始时间。
-        var equidistantDate = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, 0, 0, 0, DateTimeKind.Unspecified);
+        var localStart = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, 0, 0, 0, DateTimeKind.Unspecified);
         // The result is marked as UTC so that callers can pass it back into these methods, which
         // reject other kinds.
-        return DateTime.SpecifyKind(equidistantDate.AddHours(-utcOffset), DateTimeKind.Utc);
+        return DateTime.SpecifyKind(localStart.AddHours(-utcOffset), DateTimeKind.Utc);
     }
 
     /// <summary>
@@ -37,8 +37,8 @@ public static class DateTimeExt
         var dateTime = utcTime.AddHours(utcOffset);
 
         // 将 offset 时区转换成零时区的一月开始时间， 再将其转换为零时区才会得到正确的开始时间。
-        var equidistantDate = new DateTime(dateTime.Year, dateTime.Month, 1, 0, 0, 0, DateTimeKind.Unspecified);
-        return DateTime.SpecifyKind(equidistantDate.AddHours(-utcOffset), DateTimeKind.Utc);
+        var localStart = new DateTime(dateTime.Year, dateTime.Month, 1, 0, 0, 0, DateTimeKind.Unspecified);
+        return DateTime.SpecifyKind(localStart.AddHours(-utcOffset), DateTimeKind.Utc);
     }
 
     /// <summary>
@@ -55,8 +55,8 @@ public static class DateTimeExt
         var dateTime = utcTime.AddHours(utcOffset);
 
         // 将 offset 时区转换成零时区的一年开始时间， 再将其转换为零时区才会得到正确的开始时间。
-        var equidistantDate = new DateTime(dateTime.Year, 1, 1, 0, 0, 0, DateTimeKind.Unspecified);
-        return DateTime.SpecifyKind(equidistantDate.AddHours(-utcOffset), DateTimeKind.Utc);
+        var localStart = new DateTime(dateTime.Year, 1, 1, 0, 0, 0, DateTimeKind.Unspecified);
+        return DateTime.SpecifyKind(localStart.AddHours(-utcOffset), DateTimeKind.Utc);
     }
 
     /// <summary>
@@ -84,16 +84,16 @@ public static class DateTimeExt
     /// </summary>
     /// <param name="utcTime">UTC时间</param>
     /// <param name="utcOffset">经度时差</param>
-    /// <param name="year">年份</param>
+    /// <param name="years">年份</param>
     /// <returns></returns>
     /// <exception cref="ArgumentException"></exception>
-    public static DateTime AddYearsByTimeZone(this DateTime utcTime, int utcOffset, int year)
+    public static DateTime AddYearsByTimeZone(this DateTime utcTime, int utcOffset, int years)
     {
         if (utcTime.Kind != DateTimeKind.Utc)
             throw new ArgumentException("utcTime 必须是 UTC 类型", nameof(utcTime));
 
         var localTime = utcTime.AddHours(utcOffset);
-        var newLocalTime = localTime.AddYears(year);
+        var newLocalTime = localTime.AddYears(years);
         return DateTime.SpecifyKind(newLocalTime.AddHours(-utcOffset), DateTimeKind.Utc);
     }
 

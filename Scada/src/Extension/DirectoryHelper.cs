@@ -14,10 +14,10 @@ public static class DirectoryHelper
         try
         {
             // 获取当前工作目录
-            var currentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
             // The path is based on the application base directory, not the process working
             // directory, so it stays the same whatever directory the process starts in.
-            string folderPath = Path.Combine(currentDirectory, relativeFolderPath);
+            string folderPath = Path.Combine(baseDirectory, relativeFolderPath);
 
             // 检查文件夹是否存在
             if (Directory.Exists(folderPath))

@@ -8,7 +8,7 @@ public static class StaticDataExt
     /// <summary>
     /// StaticData
     /// </summary>
-    private const string StaticDataUrl = "Scada.StaticData.{0}.xml";
+    private const string StaticDataResourceName = "Scada.StaticData.{0}.xml";
 
     /// <summary>
     /// 查找并加载指定表的静态数据数组集合到指定table。如果查找失败，就返回false。
@@ -19,11 +19,11 @@ public static class StaticDataExt
     {
         // The table name becomes part of the embedded resource name, so it must match the resource
         // name exactly.
-        var staticDataUrl = string.Format(StaticDataUrl, table.Name);
+        var resourceName = string.Format(StaticDataResourceName, table.Name);
         try
         {
             // 读取 XML 文件
-            var bytes = ResourceReader.ReadEmbeddedResourceAsByteArray(staticDataUrl) ?? throw new FileNotFoundException();
+            var bytes = ResourceReader.ReadEmbeddedResourceAsByteArray(resourceName) ?? throw new FileNotFoundException();
             // A missing resource throws above and ends up in the same false result as a parse
             // failure.
             table.LoadFromBytes(bytes);

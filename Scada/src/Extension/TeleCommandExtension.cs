@@ -11,12 +11,11 @@ public static class TeleCommandExtension
     {
 
 
-        PayloadType type;
         // The command goes in as JSON text; the payload type chosen by the codec is discarded.
-        return DataCodec.Encode(JsonSerializer.Serialize(command),out type);
+        return DataCodec.Encode(JsonSerializer.Serialize(command),out _);
     }
 
-    public static void CopyTobuffer(this TeleCommand command, byte[] buffer, ref int index)
+    public static void CopyToBuffer(this TeleCommand command, byte[] buffer, ref int index)
     {
         // Advances index past the bytes written.
         BinaryConverter.CopyByteArray(command.Encode(), buffer, ref index);

@@ -53,17 +53,17 @@ public static class PayloadTypeExtensions
     /// <summary>
     /// 获取传入类型适用的<see cref="PayloadType"/>
     /// </summary>
-    /// <param name="orginType"></param>
+    /// <param name="originType"></param>
     /// <returns></returns>
-    public static PayloadType GetPayloadType(Type orginType) =>
-        TypeToPayloadType.TryGetValue(orginType, out var payloadType) ? payloadType : PayloadType.Default;
+    public static PayloadType GetPayloadType(Type originType) =>
+        TypeToPayloadType.TryGetValue(originType, out var payloadType) ? payloadType : PayloadType.Default;
 
     /// <summary>
     /// 根据PayloadType获取对应的原始类型
     /// </summary>
-    /// <param name="payload"></param>
+    /// <param name="payloadType"></param>
     /// <returns></returns>
-    public static Type GetTypeByPayLoadType(PayloadType payload) => TypeToPayloadType.LastOrDefault(s => s.Value == payload).Key;
+    public static Type GetTypeByPayloadType(PayloadType payloadType) => TypeToPayloadType.LastOrDefault(s => s.Value == payloadType).Key;
 
     /// <summary>
     /// 获取所有定义的<see cref="PayloadType"/>
@@ -73,7 +73,7 @@ public static class PayloadTypeExtensions
     {
         // Array on its own and the zero value are not concrete payload types, so they are left out
         // of the valid set.
-        return Enum.GetValues<PayloadType>().Where(x => x != PayloadType.Array && x != 0);
+        return Enum.GetValues<PayloadType>().Where(x => x != PayloadType.Array && x != PayloadType.Default);
     }
 
     /// <summary>
