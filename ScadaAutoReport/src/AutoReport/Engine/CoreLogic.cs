@@ -432,17 +432,17 @@ namespace Scada.AutoReport.Engine
 
                 // The layout is <reportDir>/<task name>/<yyyy-MM-dd>. Only the second level is
                 // examined, and folders whose names do not parse as dates are left untouched.
-                foreach (DirectoryInfo dirInfo1 in reportRootDirInfo.EnumerateDirectories("*", SearchOption.TopDirectoryOnly))
+                foreach (DirectoryInfo taskDirInfo in reportRootDirInfo.EnumerateDirectories("*", SearchOption.TopDirectoryOnly))
                 {
-                    foreach (DirectoryInfo dirInfo2 in dirInfo1.EnumerateDirectories("*", SearchOption.TopDirectoryOnly))
+                    foreach (DirectoryInfo dateDirInfo in taskDirInfo.EnumerateDirectories("*", SearchOption.TopDirectoryOnly))
                     {
                         // delete reports in the directory with outdated date
-                        if (DateTime.TryParse(dirInfo2.Name, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime date) &&
+                        if (DateTime.TryParse(dateDirInfo.Name, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime date) &&
                             date < retentionDate)
                         {
                             // The delete is recursive, so archives and any other files in the
                             // dated folder go as well.
-                            dirInfo2.Delete(true);
+                            dateDirInfo.Delete(true);
                         }
                     }
                 }
@@ -714,13 +714,13 @@ namespace Scada.AutoReport.Engine
                 {
                     // The start date is taken from the current time in the report time zone and
                     // then converted from that zone to UTC, as the asserts below require.
-                    DateTime localStartTime = TimeZoneInfo.ConvertTimeToUtc(EngineUtils
+                    DateTime utcStartTime = TimeZoneInfo.ConvertTimeToUtc(EngineUtils
                         .GetActualStartDate(TimeZoneInfo.ConvertTimeFromUtc(utcNow, reportTimeZone),
                             taskOptions.StartDate, reportCulture), reportTimeZone);
                     // GetEndTime receives the start by ref and may adjust it, so startTime is
                     // assigned only afterwards.
-                    endTime = ReportUtils.GetEndTime(ref localStartTime, taskOptions.Period, taskOptions.PeriodUnit);
-                    startTime = localStartTime;
+                    endTime = ReportUtils.GetEndTime(ref utcStartTime, taskOptions.Period, taskOptions.PeriodUnit);
+                    startTime = utcStartTime;
                     Debug.Assert(startTime.Kind == DateTimeKind.Utc);
                     Debug.Assert(endTime.Kind == DateTimeKind.Utc);
                 }

@@ -133,7 +133,7 @@ namespace Scada.AutoReport.Engine
             // Short-circuit order matters: localization runs only if the directories exist, and
             // errMsg holds the message of whichever step failed.
             if (AppDirs.CheckExistence(out errMsg) && LocalizeApp() &&
-                appConfig.Load(Path.Combine(AppDirs.ConfigDir, "ScadaAutoReportConfig.xml"), out errMsg))
+                appConfig.Load(Path.Combine(AppDirs.ConfigDir, AutoReportConfig.DefaultFileName), out errMsg))
             {
                 coreLogic = new CoreLogic(appConfig, AppDirs, log);
 
