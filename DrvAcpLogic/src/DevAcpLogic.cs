@@ -81,33 +81,33 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
                     // KnownTypes.Types maps a configured data type to a pair: Item1 is the
                     // controller type name and Item2 is the .NET type used for conversion. An
                     // unknown DataType throws here and ends the session.
-                    if (CreateInstance(KnownTypes.Types[readConfig.DataType].Item1, readConfig.IsArray, Convert.ToInt32(readConfig.DataLen), out IPlcOpenType plc, out string error))
+                    if (CreateInstance(KnownTypes.Types[readConfig.DataType].Item1, readConfig.IsArray, readConfig.DataLen, out IPlcOpenType plc, out string error))
                     {
                         // Without a connection or on a failed read the tag gets no value and
                         // status 0 instead of the value that the instance holds.
-                        if (_helper.Client == null || !_helper.Client.ReadVar(readConfig.VarName, plc, out string eror))
+                        if (_helper.Client == null || !_helper.Client.ReadVar(readConfig.VarName, plc, out _))
                         {
                             DeviceData.Set(readConfig.TagCode, null, 0);
                             continue;
                         }
                         if (readConfig.IsArray)
                         {
-                            var sw = plc.GetType();
+                            var plcType = plc.GetType();
                             // Array elements are taken from a private field of the array type by
                             // reflection. If that field is renamed, fieldInfo is null and the tag
                             // is silently left unset.
-                            var fieldInfo = sw.GetField("_oneDimensionalItems", BindingFlags.NonPublic | BindingFlags.Instance);
+                            var fieldInfo = plcType.GetField("_oneDimensionalItems", BindingFlags.NonPublic | BindingFlags.Instance);
 
                             if (fieldInfo != null)
                             {
                                 // 1. 获取元素类型与实际的 List<object>
-                                var elementType = KnownTypes.Types[readConfig.DataType].Item2;
+                                var arrayType = KnownTypes.Types[readConfig.DataType].Item2;
                                 var rawInternal = (IPlcOpenType[])fieldInfo.GetValue(plc);
                                 var internalList = rawInternal.Select(f => f.GetValue()).ToList();
                                 // For arrays Item2 must be an array type such as int[], because it
                                 // is built with the element count as its only constructor
                                 // argument.
-                                var array = (Array)Activator.CreateInstance(elementType, new object[] { internalList.Count });
+                                var array = (Array)Activator.CreateInstance(arrayType, new object[] { internalList.Count });
 
                                 for (int i = 0; i < internalList.Count; i++)
                                     array.SetValue(internalList[i], i);
@@ -135,12 +135,12 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
         }
         public override void InitDeviceTags()
         {
-            foreach (var group in config.ReadConfigs)
+            foreach (var readConfig in config.ReadConfigs)
             {
                 // Each read config gets its own group holding one tag, so the tag order follows
                 // ReadConfigs.
-                TagGroup tagGroup = new TagGroup(group.DisplayName);
-                tagGroup.AddTag(group.TagCode, group.DisplayName);
+                TagGroup tagGroup = new TagGroup(readConfig.DisplayName);
+                tagGroup.AddTag(readConfig.TagCode, readConfig.DisplayName);
                 DeviceTags.AddGroup(tagGroup);
             }
         }
@@ -180,10 +180,10 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
                     // "[1,2]", elements 2 and 3 stay default.
                     if (ConvertDataType(KnownTypes.Types[dt].Item1, data, writeConfig.IsArray, writeConfig.DataLen, out IPlcOpenType plc, out string error))
                     {
-                        _helper.Client.WriteVar(writeConfig.VarName, plc, out string eror);
-                        if (eror != null)
+                        _helper.Client.WriteVar(writeConfig.VarName, plc, out string writeError);
+                        if (writeError != null)
                         {
-                            Log.WriteLine(eror);
+                            Log.WriteLine(writeError);
                         }
                     }
                     else
@@ -239,23 +239,23 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
                         instance = Activator.CreateInstance(type, new object[] { 1600, length });
                         // First() throws when no KnownTypes entry has this controller type; the
                         // catch below turns that into an error message.
-                        var elementTypeName = KnownTypes.Types.Where(s => s.Value.Item1 == plcdataType).First().Value.Item2;
-                        var arrayVal = (Array)System.Text.Json.JsonSerializer.Deserialize(val.ToString(), elementTypeName);
+                        var arrayType = KnownTypes.Types.Where(s => s.Value.Item1 == plcdataType).First().Value.Item2;
+                        var arrayVal = (Array)System.Text.Json.JsonSerializer.Deserialize(val.ToString(), arrayType);
 
                         Type elementType = arrayVal.GetType().GetElementType();
                         // The element controller type is found again from the .NET element type,
                         // so that element type must appear as some entry's Item2.
-                        var plcDataType = KnownTypes.Types.Where(s => s.Value.Item2 == elementType).First().Value.Item1;
-                        var elementdataType = _acpAssembly.GetType(plcDataType);
-                        IPlcOpenType[] plcArray = (IPlcOpenType[])Array.CreateInstance(elementdataType, length);
+                        var elementPlcTypeName = KnownTypes.Types.Where(s => s.Value.Item2 == elementType).First().Value.Item1;
+                        var elementPlcType = _acpAssembly.GetType(elementPlcTypeName);
+                        IPlcOpenType[] plcArray = (IPlcOpenType[])Array.CreateInstance(elementPlcType, length);
                         for (int i = 0; i < length; i++)
                         {
-                            IPlcOpenType plcOpenType1 = Activator.CreateInstance(elementdataType) as IPlcOpenType;
+                            IPlcOpenType plcElement = Activator.CreateInstance(elementPlcType) as IPlcOpenType;
                             if (i < arrayVal.Length)
                             {
-                                plcOpenType1.WriteValue(arrayVal.GetValue(i));
+                                plcElement.WriteValue(arrayVal.GetValue(i));
                             }
-                            plcArray[i] = plcOpenType1;
+                            plcArray[i] = plcElement;
                         }
                         plcOpenType = instance as IPlcOpenType;
                         plcOpenType?.WriteValue(plcArray);
@@ -291,20 +291,20 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
                 error = $"dataType {plcdataType} is null";
                 return false;
             }
-            object sk;
+            object instance;
             if (isArray)
             {
                 // The array length comes from DataLen; elements are filled by the read call.
-                sk = Activator.CreateInstance(dataType, new object[] { 1600, length });
+                instance = Activator.CreateInstance(dataType, new object[] { 1600, length });
             }
             else
             {
-                sk = Activator.CreateInstance(dataType);
+                instance = Activator.CreateInstance(dataType);
             }
 
-            if (sk is IPlcOpenType)
+            if (instance is IPlcOpenType)
             {
-                plc = sk as IPlcOpenType;
+                plc = instance as IPlcOpenType;
                 return true;
             }
             else
@@ -333,19 +333,19 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
             }
             // Read variables also become writable under their TagCode unless a write config
             // already uses that code, and write configs take priority.
-            foreach (var writeConfig in config.ReadConfigs)
+            foreach (var readConfig in config.ReadConfigs)
             {
-                if (!string.IsNullOrEmpty(writeConfig.TagCode) && (!cmdByCode.ContainsKey(writeConfig.TagCode)))
+                if (!string.IsNullOrEmpty(readConfig.TagCode) && (!cmdByCode.ContainsKey(readConfig.TagCode)))
                 {
-                    cmdByCode.Add(writeConfig.TagCode, new WriteConfig
+                    cmdByCode.Add(readConfig.TagCode, new WriteConfig
                     {
-                        Id = writeConfig.Id,
-                        DisplayName = writeConfig.DisplayName,
-                        CmdCode = writeConfig.TagCode,
-                        DataType = writeConfig.DataType,
-                        IsArray = writeConfig.IsArray,
-                        DataLen = writeConfig.DataLen,
-                        VarName = writeConfig.VarName
+                        Id = readConfig.Id,
+                        DisplayName = readConfig.DisplayName,
+                        CmdCode = readConfig.TagCode,
+                        DataType = readConfig.DataType,
+                        IsArray = readConfig.IsArray,
+                        DataLen = readConfig.DataLen,
+                        VarName = readConfig.VarName
                     });
                 }
             }
